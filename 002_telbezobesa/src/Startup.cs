@@ -9,7 +9,6 @@ using Microsoft.Owin;
 using Microsoft.Owin.FileSystems;
 using Microsoft.Owin.StaticFiles;
 using Owin;
-using Provision.Data;
 using Provision.Providers.MemoryCache;
 using telbezo.besa.BesaCareImport;
 using telbezo.besa.BesaImport;

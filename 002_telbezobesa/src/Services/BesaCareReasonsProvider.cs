@@ -30,13 +30,13 @@ namespace telbezo.besa.Services
             // Without a resident id the service is not called and the stored exchange date stays
             // unchanged.
             if (string.IsNullOrEmpty(residentID))
-                return new Result<IEnumerable<Model.CareReason>>() { ErrorCode = ErrorCode.ResidentIDIsEmpty };
+                return new Result<IEnumerable<Model.CareReason>>() { ErrorCode = ResultErrorCodes.ResidentIdEmpty };
 
             var beginDate = await _infoProvider.GetDateExchangeRessource(seniorId); //letzter Export von Ressourcen
             var analysis = await _rwsProvider.Resolve().GetAnalysisAsync(residentID, beginDate.ToString("yyyy-MM-dd"), DateTime.Today.ToString("yyyy-MM-dd 23:59"));
-            // UndefinedError is treated as success; any other code is passed on and the exchange
+            // None is treated as success; any other code is passed on and the exchange
             // date is not updated.
-            if (analysis.ErrorCode != ErrorCode.UndefinedError)
+            if (analysis.ErrorCode != ResultErrorCodes.None)
                 return new Result<IEnumerable<Model.CareReason>>() { ErrorCode = analysis.ErrorCode };
 
             var result = new List<Model.CareReason>();

@@ -5,7 +5,6 @@ using telbezo.besa.Services;
 using System.Data.SqlClient;
 using System.Threading.Tasks;
 using System.Collections.Generic;
-using Microsoft.Owin.Logging;
 using Serilog;
 
 namespace telbezo.besa.bravizo
