@@ -14,7 +14,6 @@ namespace telbezo.besa.Services
         public SqlConnection GetConnection()
         {
             var retVal = new SqlConnection(_settingsProvider.GetTd45ConnectionString());
-            retVal.Open();
             return retVal;
         }
     }
