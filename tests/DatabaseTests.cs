@@ -45,6 +45,15 @@ namespace telbezo.besa.Tests
         }
 
         [Fact]
+        public async Task Many_requests_at_once_leave_no_connection_behind()
+        {
+            Td45.Senior(7006);
+            var app = Td45.App();
+            var pages = await Task.WhenAll(Enumerable.Range(0, 300).Select(i => Task.Run(() => Web.Get(app, "/ci/7006"))));
+            Assert.All(pages, page => Assert.Contains("noch nicht verknüpft", page.Body));
+        }
+
+        [Fact]
         public async Task First_import_page_shows_the_form_or_what_is_missing()
         {
             Td45.Senior(7003);
