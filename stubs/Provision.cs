@@ -26,15 +26,12 @@ namespace Provision.Providers.MemoryCache
 
     public class MemoryCacheHandler : ICacheHandler
     {
+        /// <summary>
+        /// How long an entry stays.
+        /// </summary>
+        private static readonly TimeSpan Lifetime = TimeSpan.FromMinutes(10);
+
         private readonly System.Runtime.Caching.MemoryCache _cache = new System.Runtime.Caching.MemoryCache("Provision");
-        private readonly TimeSpan _lifetime;
-
-        public MemoryCacheHandler() : this(TimeSpan.FromMinutes(10)) { }
-
-        public MemoryCacheHandler(TimeSpan lifetime)
-        {
-            _lifetime = lifetime;
-        }
 
         public string CreateKey(params object[] parts)
         {
@@ -43,7 +40,7 @@ namespace Provision.Providers.MemoryCache
 
         public Task AddOrUpdate<T>(string key, T value)
         {
-            _cache.Set(key, value, DateTimeOffset.Now + _lifetime);
+            _cache.Set(key, value, DateTimeOffset.Now + Lifetime);
             return Task.CompletedTask;
         }
 
