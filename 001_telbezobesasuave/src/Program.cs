@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Linq;
 using System.Threading;
 
 namespace telbezo.besa.suave
@@ -8,7 +6,7 @@ namespace telbezo.besa.suave
     public static class Program
     {
         /// <summary>
-        /// Serves until Ctrl+C (SIGINT).
+        /// Serves until Ctrl+C (SIGINT); the server prints each binding it listens on.
         /// </summary>
         public static void Main()
         {
@@ -17,8 +15,6 @@ namespace telbezo.besa.suave
             using (var host = new Host())
             {
                 host.Start();
-                foreach (var binding in new TelbezoBesaHostSettingsProvider().GetBindings().Where(b => string.IsNullOrEmpty(b.CertFile) || File.Exists(b.CertFile)))
-                    Console.WriteLine($"Listening on {(string.IsNullOrEmpty(binding.CertFile) ? "http" : "https")}://{binding.Address}:{binding.Port}");
                 stop.Wait();
             }
         }

@@ -8,9 +8,6 @@ namespace AssessmentService;
 public sealed class Service(Dictionary<string, List<Analysis>> analyses)
 {
     public const string Version = "AssessmentService stand-in 1.0";
-    public static readonly string[] Endpoints =
-        ["BesaInformationWebService1", "BesaImportWebService4", "CareImportWebService3", "ResourceWebService3"];
-
     static readonly Dictionary<string, string> EndpointOf = new()
     {
         ["getBesaInternalVersion"] = "BesaInformationWebService1",
@@ -19,6 +16,7 @@ public sealed class Service(Dictionary<string, List<Analysis>> analyses)
         ["importCareData"] = "CareImportWebService3",
         ["getAnalysis"] = "ResourceWebService3",
     };
+    public static readonly string[] Endpoints = EndpointOf.Values.Distinct().ToArray();
     static readonly int[] StayTypes = [1, 2, 4, 6, 9, 10];
     static readonly string[] DateFormats = ["yyyy-MM-dd HH:mm", "yyyy-MM-dd", "yyyy-MM-dd HH:mm:ss", "yyyy-MM-ddTHH:mm:ss"];
 

@@ -228,13 +228,7 @@ sealed class BatchRun(NpgsqlConnection conn, Dictionary<string, Var> vars, Token
     /// <summary>SELECT @a = x, @b = y FROM ... becomes SELECT x, y FROM ... plus the target names.</summary>
     static (List<Tok>, List<string>) StripAssignments(List<Tok> st)
     {
-        int from = 1;
-        for (int d = 0; from < st.Count; from++)
-        {
-            if (st[from].Is("(")) d++;
-            else if (st[from].Is(")")) d--;
-            else if (d == 0 && st[from].Is("from")) break;
-        }
+        int from = TSql.Find(st, 1, st.Count, "from");
         var result = new List<Tok> { st[0] };
         var targets = new List<string>();
         foreach (var item in TSql.Items(st, 1, from))

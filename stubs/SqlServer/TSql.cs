@@ -120,6 +120,18 @@ public static class TSql
         throw new SqlError("Incorrect syntax: missing ')'.");
     }
 
+    /// <summary>Index of the first word in [from, to) outside parentheses; to when there is none.</summary>
+    public static int Find(List<Tok> t, int from, int to, string word)
+    {
+        for (int d = 0; from < to; from++)
+        {
+            if (t[from].Is("(")) d++;
+            else if (t[from].Is(")")) d--;
+            else if (d == 0 && t[from].Is(word)) break;
+        }
+        return from;
+    }
+
     /// <summary>Splits tokens [from, to) at commas outside parentheses.</summary>
     public static List<List<Tok>> Items(List<Tok> t, int from, int to)
     {
@@ -194,14 +206,7 @@ public static class TSql
                 else if (d == 0 && t[sel].Is("select")) break;
             }
             if (sel < 0 || !t[sel].Is("select")) throw new SqlError("FOR XML without SELECT.");
-            int from = sel + 1;
-            for (int d = 0; from < i; from++)
-            {
-                if (t[from].Is("(")) d++;
-                else if (t[from].Is(")")) d--;
-                else if (d == 0 && t[from].Is("from")) break;
-            }
-            t.InsertRange(from, W(", '')"));
+            t.InsertRange(Find(t, sel + 1, i, "from"), W(", '')"));
             t.InsertRange(sel + 1, W("string_agg("));
         }
     }

@@ -1,6 +1,7 @@
 // Stand-in for Suave (the F# web server, not served here): the members that Host calls. Serves an
 // OWIN app function over HTTP/1.1 on each binding, HTTPS through SslStream with the binding's
-// certificate, until the token that runs the server loop is cancelled.
+// certificate, until the token that runs the server loop is cancelled; prints each binding it
+// listens on.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -144,6 +145,7 @@ namespace Suave
                     var listener = new TcpListener(binding.socketBinding.ip, binding.socketBinding.port);
                     listener.Start();
                     listeners.Add(Tuple.Create(listener, binding));
+                    Console.WriteLine($"Listening on {(binding.scheme.Certificate != null ? "https" : "http")}://{binding.socketBinding.ip}:{binding.socketBinding.port}");
                 }
             }
             catch (Exception e)
