@@ -37,6 +37,8 @@ namespace telbezo.besa.Tests
                 Assert.Equal(2, settings.Split(new[] { "<span style='color:red'>fehler</span>" }, System.StringSplitOptions.None).Length - 1);
                 Assert.Contains("Version: 1.0.0.0", settings);
                 Assert.Contains("href=\"http://127.0.0.1:58009/assets/besa.css\"", settings);
+                var query = await (await client.GetAsync("http://127.0.0.1:58009/admin?seniorId=1")).Content.ReadAsStringAsync();
+                Assert.Contains("href=\"http://127.0.0.1:58009/assets/besa.css\"", query);
             }
             var binding = JObject.Parse(Web.ReadSettings("tdbesahostsettings.json"))["Bindings"][0];
             Assert.Equal("127.0.0.1:58009", $"{binding["Address"]}:{binding["Port"]}");
@@ -80,6 +82,10 @@ namespace telbezo.besa.Tests
             var settings = new TelbezoBesaSettingsProvider();
             Assert.Equal("besa-geheim", settings.GetBesaServiceInfo().Password);
             Assert.Equal("Data Source=127.0.0.1,1;Initial Catalog=td45;User ID=telbezo;Password=td45-geheim", settings.GetTd45ConnectionString());
+            await Web.Post(app, "/settings/setbesa", "Address=http%3A%2F%2F127.0.0.1%3A1%2Fservices&User=pflege&Password=");
+            await Web.Post(app, "/settings/settd45connectionstring", "Address=Data+Source%3D127.0.0.1%2C1%3BInitial+Catalog%3Dtd45&User=telbezo&Password=");
+            Assert.Equal("besa-geheim", settings.GetBesaServiceInfo().Password);
+            Assert.EndsWith("Password=td45-geheim", settings.GetTd45ConnectionString());
 
             var page = (await Web.Get(app, "/settings")).Body;
             Assert.Contains("<p>Adresse: http://127.0.0.1:1/services</p>", page);

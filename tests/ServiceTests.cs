@@ -60,6 +60,10 @@ namespace telbezo.besa.Tests
             var otherInstitution = (await Web.Post(Td45.App(new { InstitutionId = "heim2" }), "/cr/importPatient/7112")).Body;
             Assert.Contains("Fehler beim Zuordnen. Sie müssen die Verknüpfung zurücksetzen", otherInstitution);
             Assert.Contains("<form action='resetPatient/7112' method='post'>", otherInstitution);
+            var hourAgo = DateTime.Now.AddHours(-1);
+            Td45.Execute("UPDATE tblSeniorBelegung SET AufnahmeArt = 'Gast' WHERE SeniorID = 7112; UPDATE tblSeniorBESA5 SET ResidentSuccessDate = @hourAgo WHERE SeniorID = 7112", new { hourAgo });
+            Assert.Contains("Aufnahmeart angegeben", (await Web.Post(Td45.App(new { IsPartnerUpdateEnabled = true }), "/cr/importPatient/7112")).Body);
+            Assert.Equal(hourAgo.ToString("g"), Td45.ResidentSuccessDate(7112).Value.ToString("g"));
 
             Assert.Contains("Bei der Aktualisierung der Stammdaten in BESA ist ein unbekannter Fehler aufgetreten.", (await Web.Post(Td45.App(new { InstitutionId = "" }), "/cr/importNewPatient/7113")).Body);
             Assert.Contains("Es ist ein unbekannter Fehler aufgetreten.", (await Web.Post(Td45.App(new { InstitutionId = "", IsPartnerUpdateEnabled = true }), "/cr/importPatient/7113")).Body);
@@ -136,6 +140,8 @@ namespace telbezo.besa.Tests
             Assert.Contains("Die Person scheint in BESA noch nicht importiert oder verknüpft worden zu sein.", page);
             Assert.Contains("<form action='7104' method='get'>", page);
             Assert.Contains("<p>Klient: 7104 (SeniorId), td7104 (ResidentId)</p>", page);
+            Td45.Execute("DELETE FROM tblSenior1 WHERE SeniorID = 7104; DELETE FROM tblSeniorBelegung WHERE SeniorID = 7104; DELETE FROM tblSeniorBezugspersonen WHERE SeniorID = 7104; UPDATE tblSeniorBESA5 SET ResidentSuccessDate = @now WHERE SeniorID = 7104", new { now = DateTime.Now });
+            Assert.Contains("<form action='7104' method='get'>", (await Web.Get(Td45.App(), "/cr/7104")).Body);
         }
 
         [Fact]

@@ -93,6 +93,7 @@ namespace telbezo.besa.BesaCareImport {
         }
         
         /// <remarks/>
+        [System.Web.Services.Protocols.SoapHeaderAttribute("AuthenticationHeaderValue")]
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://ch.tecost.siems.webservice.besa.careImportWebService.version3", ResponseNamespace="http://ch.tecost.siems.webservice.besa.careImportWebService.version3", Use=System.Web.Services.Description.SoapBindingUse.Literal)]
         [return: System.Xml.Serialization.XmlElementAttribute("importCareDataSurveyReturn")]
         public long importCareDataSurvey(string residentId, string institutionId, CareDataSurveyImportForWsVo careDataSurvey) {

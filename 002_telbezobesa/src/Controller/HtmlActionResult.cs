@@ -37,7 +37,7 @@ namespace telbezo.besa.Controller
         public Task<HttpResponseMessage> ExecuteAsync(CancellationToken cancellationToken)
         {
             var html = AssetsHelper.ReadAsset(_template).Replace("<!--inserthtml-->", _html);
-            var rootUri = _requestUri.AbsoluteUri.Substring(0, _requestUri.AbsoluteUri.Length - _requestUri.AbsolutePath.Length);
+            var rootUri = _requestUri.GetLeftPart(UriPartial.Authority);
             if (!string.IsNullOrEmpty(_basePath))
             {
                 rootUri += _basePath;

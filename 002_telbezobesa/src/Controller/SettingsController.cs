@@ -96,6 +96,11 @@ namespace telbezo.besa.Controller
                 {
                     builder.Password = info.Password;
                 }
+                else if (string.IsNullOrEmpty(builder.Password))
+                {
+                    // The page never shows the stored password, so an empty field keeps it.
+                    builder.Password = new SqlConnectionStringBuilder(_settingsProvider.GetTd45ConnectionString()).Password;
+                }
                 _settingsProvider.SetTd45ConnectionString(builder.ConnectionString);
             }
             return RedirectToRoute("settings.index", null);
@@ -107,6 +112,10 @@ namespace telbezo.besa.Controller
         {
             if (info != null)
             {
+                if (string.IsNullOrEmpty(info.Password))
+                {
+                    info.Password = _settingsProvider.GetBesaServiceInfo().Password;
+                }
                 _settingsProvider.SetBesaServiceInfo(info);
             }
             return RedirectToRoute("settings.index", null);

@@ -79,7 +79,7 @@ namespace telbezo.besa.Model
             }
             if(result == 0)
             {
-                result = this._reason.Keyword.CompareTo(other._reason.Keyword);
+                result = String.Compare(this._reason.Keyword, other._reason.Keyword);
             }
             return result;
         }

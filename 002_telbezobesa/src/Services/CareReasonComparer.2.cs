@@ -61,8 +61,8 @@ namespace telbezo.besa.Services
       });
 
       // found is deferred and is evaluated again for every entry checked.
-      var remaining1 = entries1.Where(e => !found.Contains(e)).Select(e => new CareReasonTuple() { Left = e, Right = null });
-      var remaining2 = entries2.Where(e => !found.Contains(e)).Select(e => new CareReasonTuple() { Left = null, Right = e });
+      var remaining1 = se1.Where(e => !found.Contains(e)).Select(e => new CareReasonTuple() { Left = e, Right = null });
+      var remaining2 = se2.Where(e => !found.Contains(e)).Select(e => new CareReasonTuple() { Left = null, Right = e });
 
       return tuples.Concat(remaining1.Concat(remaining2));
     }

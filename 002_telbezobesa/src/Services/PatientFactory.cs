@@ -188,7 +188,7 @@ namespace telbezo.besa.Services
                     patient.MaritalStatus = 1;
                 else if (Regex.Match(stammdaten.Familienstand, @"(^geschieden.*|scheidung.*)", RegexOptions.IgnoreCase).Success)
                     patient.MaritalStatus = 2;
-                else if (Regex.Match(stammdaten.Familienstand, @"^verheiratet.*", RegexOptions.IgnoreCase).Success)
+                else if (Regex.Match(stammdaten.Familienstand, @"^verheiratet(?!.*getrennt).*", RegexOptions.IgnoreCase).Success)
                     patient.MaritalStatus = 3;
                 else if (Regex.Match(stammdaten.Familienstand, @"getrennt.*", RegexOptions.IgnoreCase).Success)
                     patient.MaritalStatus = 4;

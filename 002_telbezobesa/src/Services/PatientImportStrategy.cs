@@ -99,7 +99,7 @@ namespace telbezo.besa.Services
                     try
                     {
                         svc.importPartner(partner);
-                        retVal.Value = true;
+                        retVal.Value = retVal.ErrorCode == ResultErrorCodes.None;
                     }
                     catch (Exception exImportPartnerError)
                     {

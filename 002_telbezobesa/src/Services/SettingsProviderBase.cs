@@ -54,8 +54,9 @@ namespace telbezo.besa.Services
                     {
                         retVal = JsonConvert.DeserializeObject<T>(text);
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        Serilog.Log.Error(ex, "Einstellungen in " + path + " konnten nicht gelesen werden.");
                     }
                 }
             }

@@ -40,6 +40,10 @@ namespace telbezo.besa.bravizo
         public async Task<IEnumerable<Patient>> WithIdAsync(IEnumerable<int> seniorIds)
         {
             var result = new List<Patient>();
+            if (!seniorIds.Any())
+            {
+                return result;
+            }
             var settings = _settingsProvider.GetTelbezoBesaSettings();
             var isPartnerUpdatesEnabled = settings.IsPartnerUpdateEnabled;
             var connection = _connectionProvider.GetConnection();
@@ -105,13 +109,13 @@ SELECT MAX(q.dtm) AS letzteÄnderung FROM
 ) q", new { SeniorID = seniorId });
             // The outer MAX always yields exactly one row; it is NULL when no source table has a
             // value for the resident.
-            var results = await _connectionProvider.GetConnection().QueryAsync<DateTime>(command);
-            if (results.Any())
+            var results = await _connectionProvider.GetConnection().QueryAsync<DateTime?>(command);
+            if (results.Any() && results.First().HasValue)
             {
-                return results.First();
+                return results.First().Value;
             }
 
-            // Falls back to today when the query returns no row.
+            // Falls back to today when the query returns no row or NULL.
             return DateTime.Today;
         }
 
