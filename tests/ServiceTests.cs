@@ -64,6 +64,8 @@ namespace telbezo.besa.Tests
             Td45.Execute("UPDATE tblSeniorBelegung SET AufnahmeArt = 'Gast' WHERE SeniorID = 7112; UPDATE tblSeniorBESA5 SET ResidentSuccessDate = @hourAgo WHERE SeniorID = 7112", new { hourAgo });
             Assert.Contains("Aufnahmeart angegeben", (await Web.Post(Td45.App(new { IsPartnerUpdateEnabled = true }), "/cr/importPatient/7112")).Body);
             Assert.Equal(hourAgo.ToString("g"), Td45.ResidentSuccessDate(7112).Value.ToString("g"));
+            Td45.Execute("UPDATE tblSeniorBelegung SET Status = 0, letzteÄnderung = @changed WHERE SeniorID = 7112", new { changed = DateTime.Now.AddMinutes(-1) });
+            Assert.Contains("<form action='suspend/7112' method='post'>", (await Web.Get(app, "/cr/7112")).Body);
 
             Assert.Contains("Bei der Aktualisierung der Stammdaten in BESA ist ein unbekannter Fehler aufgetreten.", (await Web.Post(Td45.App(new { InstitutionId = "" }), "/cr/importNewPatient/7113")).Body);
             Assert.Contains("Es ist ein unbekannter Fehler aufgetreten.", (await Web.Post(Td45.App(new { InstitutionId = "", IsPartnerUpdateEnabled = true }), "/cr/importPatient/7113")).Body);

@@ -45,6 +45,12 @@ namespace telbezo.besa.Services
             }
 
 
+            // Without a current stay and address there is no resident to send.
+            if (patient == null)
+            {
+                return new Result<bool>() { Value = false, ErrorCode = ResultErrorCodes.UnknownResidentImportError };
+            }
+
             BesaImportResidentForWsVo resident = CreateBesaImportResident(residentId, institutionId, patient);
 
             var currentTime = DateTime.Now;
