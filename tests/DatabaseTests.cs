@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using telbezo.besa.bravizo;
+using telbezo.besa.Services;
 using Xunit;
 
 namespace telbezo.besa.Tests
@@ -66,6 +68,21 @@ namespace telbezo.besa.Tests
 
             Td45.Execute("DELETE FROM tblSeniorBezugspersonen WHERE SeniorID = 7003");
             Assert.Contains("Daten unvollständig", (await Web.Get(app, "/cr/7003")).Body);
+        }
+
+        [Fact]
+        public async Task Admission_from_hospital_only_when_the_stored_answer_is_yes()
+        {
+            Td45.Senior(7007);
+            Td45.Execute("INSERT INTO tblSenior2 (SeniorID, ctlName, WertText, vonDatum, bisDatum) VALUES (@id, 'KrankenhausVorAufnahme', 'Nein', @from, @to)",
+                new { id = 7007, from = new DateTime(2026, 1, 1), to = new DateTime(2099, 12, 31) });
+            Td45.App();
+            var settings = new TelbezoBesaSettingsProvider();
+            var connections = new SqlConnectionProvider(settings);
+            var repository = new PatientRepository(connections, new DataInterfaceInformationProvider(connections, new ResidentIdProvider(settings)), settings);
+            Assert.Null((await repository.WithIdAsync(7007)).ComingFrom);
+            Td45.Execute("UPDATE tblSenior2 SET WertText = 'Ja' WHERE SeniorID = 7007");
+            Assert.Equal(3, (await repository.WithIdAsync(7007)).ComingFrom);
         }
 
         [Fact]

@@ -155,8 +155,8 @@ SELECT TOP 1 s2.WertText FROM tblSenior2 s2
 WHERE s2.ctlName IN ('Familienstand')
 	AND LEN(COALESCE(s2.WertText,'')) > 0 AND GETDATE() between s2.vonDatum and s2.bisDatum
 	AND s2.SeniorID = s.SeniorID";
-            // Rows with value 'Ja' for hospital before admission win, then aftercare facility with
-            // 'Ja'; among the rest, Wohnform comes first and its WertText is returned.
+            // Hospital and aftercare facility before admission count only with value 'Ja'; hospital
+            // wins, then aftercare facility, else Wohnform and its WertText is returned.
             var aufnahmeVonQuery = @"
 SELECT TOP 1
 	CASE WHEN s2.ctlName like 'KrankenhausVorAufnahme' THEN 'Krankenhaus'
@@ -164,6 +164,7 @@ SELECT TOP 1
 		ELSE WertText END AS AufnahmeVon
 FROM tblSenior2 s2
 WHERE s2.ctlName IN ('KrankenhausVorAufnahme', 'NachsorgeeinrichtungVorAufnahme', 'Wohnform') 
+	AND (s2.ctlName like 'Wohnform' OR s2.WertText LIKE 'Ja')
 	AND GETDATE() between s2.vonDatum and s2.bisDatum 
 	AND s2.SeniorID = s.SeniorID
 ORDER BY CASE WHEN s2.ctlName like 'KrankenhausVorAufnahme' AND s2.WertText LIKE 'Ja' THEN 1
