@@ -109,10 +109,10 @@ SELECT MAX(q.dtm) AS letzteÄnderung FROM
 ) q", new { SeniorID = seniorId });
             // The outer MAX always yields exactly one row; it is NULL when no source table has a
             // value for the resident.
-            var results = await _connectionProvider.GetConnection().QueryAsync<DateTime?>(command);
-            if (results.Any() && results.First().HasValue)
+            var result = (await _connectionProvider.GetConnection().QueryAsync<DateTime?>(command)).FirstOrDefault();
+            if (result.HasValue)
             {
-                return results.First().Value;
+                return result.Value;
             }
 
             // Falls back to today when the query returns no row or NULL.
