@@ -14,12 +14,12 @@ namespace telbezo.besa.Services
         /// </summary>
         public string GetHtmlDiff(IEnumerable<CareReasonTuple> careReasonTuples)
         {
-            var diffsHtmlOld = GetHtml(careReasonTuples.Select(x=>x.Reason1).Where(x=>x != null));
-            var diffsHtmlNew = GetHtml(careReasonTuples.Select(x=>x.Reason2).Where(x=> x !=null));
+            var diffsHtmlNew = GetHtml(careReasonTuples.Select(x=>x.Reason1).Where(x=>x != null));
+            var diffsHtmlOld = GetHtml(careReasonTuples.Select(x=>x.Reason2).Where(x=> x !=null));
 
-            // Reason2 feeds the first argument and Reason1 the second, so the markup goes from the
-            // Reason2 side to the Reason1 side.
-            var html = HtmlDiff.HtmlDiff.Execute(diffsHtmlNew, diffsHtmlOld);
+            // Reason1 holds the service's version and Reason2 the stored one, so the markup goes
+            // from the stored side to the service side.
+            var html = HtmlDiff.HtmlDiff.Execute(diffsHtmlOld, diffsHtmlNew);
 
             return html;
         }
